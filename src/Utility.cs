@@ -22,7 +22,7 @@ namespace TaskManager
 
             if (eFileType == FileType.TaskManagerImages)
             {
-                path += @"Images\TaskManager\";
+                path += Path.Combine("Images", "TaskManager") + Path.DirectorySeparatorChar;
             }
 
             if (!Directory.Exists(path))

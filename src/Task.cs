@@ -793,9 +793,10 @@ namespace TaskManager
                             DataHtml += "<div class='divCmt'><label style='font-size:11px;'>$Changeby$</label><br/><br/><label style='font-size:15px;'>$ChangedStatus$</label>";
                             DataHtml += "<div><p style='margin-left:5px;margin-bottom:20px;font-size:15px;'>attachment : " + WebUtility.HtmlEncode(item.ImageName) + "&nbsp;&nbsp;&nbsp;&nbsp;<a style='font-size:12px;' target='_blank' href=\"" + imagepath + "\">View</a>&nbsp;&nbsp;<a style='font-size:12px;' download='' href=\"" + imagepath + "\" >Download</a></p></div>";
 
-                            // Children are matched by ParentId equal to this detail's id. This is
-                            // the chain created when the images were saved.
-                            sublst = lstTaskDetails.Where(a => a.ParentId == item.ID).ToList();
+                            // Children are this detail's replies, read by its id, since
+                            // lstTaskDetails holds top-level details only. This is the chain
+                            // created when the images were saved.
+                            sublst = oTaskDetails.GetAllTaskDetails(task.ID, item.ID);
                             if (sublst.Count() > 0)
                             {
                                 foreach (var sub in sublst)
@@ -1105,8 +1106,10 @@ namespace TaskManager
                                 Loja = item.Field<string>("NameofEstablishment"),
                                 InspectionCode = item.Field<string>("InspectionCode"),
                                 AsignTo = item.Field<string>("Inspector"),
-                                Priority = Convert.ToInt32(item.Field<string>("Priority")),
-                                Severity = Convert.ToInt32(item.Field<string>("Severity")),
+                                // udp_GetTask gives the priority and severity as codes,
+                                // GetTaskbyId as numbers.
+                                Priority = executionDetailsID > 0 ? GetPriorityValue(item.Field<string>("Priority")) : Convert.ToInt32(item.Field<string>("Priority")),
+                                Severity = executionDetailsID > 0 ? GetSeverityValue(item.Field<string>("Severity")) : Convert.ToInt32(item.Field<string>("Severity")),
                                 isShowContactUsers = item.Field<bool?>("isShowContactUsers"),
                                 StatusType = item.Field<string>("StatusType"),
                                 ID_TaskType = item.Field<long?>("ID_PI_TaskType"),

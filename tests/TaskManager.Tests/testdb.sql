@@ -6,3 +6,6 @@ BEGIN
     SELECT COUNT(*) INTO `@recordCount` FROM PI_Translation WHERE ResourceKey LIKE `@ResourceKey`;
 END //
 DELIMITER ;
+
+-- External users are told from employees by their id: keep the two apart.
+ALTER TABLE PI_ExternalUsers AUTO_INCREMENT = 1000000;

@@ -17,6 +17,6 @@ CREATE USER IF NOT EXISTS 'taskmanager'@'127.0.0.1' IDENTIFIED BY 'TaskManager#1
 GRANT ALL PRIVILEGES ON TaskManager.* TO 'taskmanager'@'localhost';
 GRANT ALL PRIVILEGES ON TaskManager.* TO 'taskmanager'@'127.0.0.1';
 SQL
-for file in db/tables.sql db/procedures.sql stubs/SqlClient/sysobjects.sql "$@"; do
+for file in db/tables.sql db/procedures.sql db/lists.sql stubs/SqlClient/sysobjects.sql "$@"; do
     mariadb TaskManager < "$file"
 done

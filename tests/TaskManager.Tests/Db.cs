@@ -35,9 +35,11 @@ namespace TaskManager.Tests
     {
         public long InspectorId, OwnerId, CreatorId, EstablishmentId, ProjectId, ExecutionId, DetailId;
         public int ScheduleId;
+        public string Code;
 
         public Inspection(string code)
         {
+            Code = code;
             InspectorId = Db.Insert("insert into CH_tblEmployeebasics (EmployeeName, EmailId) values (@p0, @p1)", "Inspector " + code, code + ".inspector@example.com");
             OwnerId = Db.Insert("insert into CH_tblEmployeebasics (EmployeeName, EmailId) values (@p0, @p1)", "Owner " + code, code + ".owner@example.com");
             CreatorId = Db.Insert("insert into CH_tblEmployeebasics (EmployeeName, EmailId) values (@p0, @p1)", "Creator " + code, code + ".creator@example.com");

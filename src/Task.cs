@@ -733,6 +733,7 @@ namespace TaskManager
                 // translated priority and severity labels and the numeric task id are inserted as
                 // they are.
                 body = body.Replace("$Description$", WebUtility.HtmlEncode(task.TaskTitle));
+                body = body.Replace("$Status$", WebUtility.HtmlEncode(task.TaskStatus));
                 body = body.Replace("$DueDate$", modifiedDate);
                 body = body.Replace("$Priority$", GetPriorityText(clientID, verticalId, languageId, task.Priority));
                 body = body.Replace("$Severity$", GetSeverityText(clientID, verticalId, languageId, task.Severity));

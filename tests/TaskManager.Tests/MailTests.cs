@@ -22,6 +22,7 @@ namespace TaskManager.Tests
             Assert.Contains("ID da tarefa", mail[2]);
             Assert.Contains("Hello Owner mail,", mail[2]);
             Assert.Contains("Fix &amp; clean", mail[2]);
+            Assert.Contains(">Open </p>", mail[2]);
             Assert.Contains("INS-mail", mail[2]);
             Assert.Contains("Created By Inspector mail on", mail[2]);
             Assert.Contains("Look &lt;here&gt;", mail[2]);

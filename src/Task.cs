@@ -1230,8 +1230,8 @@ namespace TaskManager
                 inputOutputParamCount.Add("@recordCount", 0);
                 TMData oTMData = new TMData();
                 TaskDetails loDetails = new TaskDetails();
-                // The total row count comes back through the static TMData.recordCount, which this
-                // overload of ExecuteCommand fills. It is read immediately after the call.
+                // The total row count comes back in inputOutputParamCount, which this overload of
+                // ExecuteCommand fills.
                 DataSet ds = oTMData.ExecuteCommand(PROC_GETALL_TASKMANAGER_LIST_PAGING, inputOutputParam, ref inputOutputParamCount);
                 List<Task> listTask = new List<Task>();
                 if (ds.Tables.Count > 0)
@@ -1261,7 +1261,7 @@ namespace TaskManager
 
                     // recordCount is assigned only when a table is returned. Otherwise the
                     // caller's value is left unchanged.
-                    recordCount = TMData.recordCount;
+                    recordCount = Convert.ToInt32(inputOutputParamCount["@recordCount"]);
                     // The sort applies only to the rows of the current page, after paging has been
                     // done in the database. Any value other than the six listed keeps the
                     // procedure's order.
@@ -1344,7 +1344,7 @@ namespace TaskManager
                                     ParentTaskId = item.Field<long>("ParentTaskId")
                                 }).ToList();
 
-                    recordCount = TMData.recordCount;
+                    recordCount = Convert.ToInt32(inputOutputParamCount["@recordCount"]);
                     // As in GetAllTaskListPaging, sorting here applies only within the current
                     // page.
                     switch (sortingOrder)
@@ -1564,7 +1564,7 @@ namespace TaskManager
                         // count.
                         dtTask.Rows.Add();
                     }
-                    recordCount = TMData.recordCount;                   
+                    recordCount = Convert.ToInt32(inputOutputParamCount["@recordCount"]);                   
                 }
                 return dtTask;
             }
@@ -1627,7 +1627,7 @@ namespace TaskManager
                     {
                         dtTask.Rows.Add();
                     }
-                    recordCount = TMData.recordCount;
+                    recordCount = Convert.ToInt32(inputOutputParamCount["@recordCount"]);
                 }
                 return dtTask;
             }

@@ -66,9 +66,9 @@ namespace TaskManager.DAL
         }
 
         /// <summary>
-        /// Only the output parameter added last is read back, into the static recordCount. That
-        /// value is shared by every TMData instance and thread. With an empty outParameters the
-        /// placeholder parameter is read and its null value converts to 0.
+        /// Each output parameter's value is written back into outParameters under its name. The
+        /// one added last is also kept in the static recordCount, which every TMData instance and
+        /// thread shares, so callers read their count from outParameters.
         /// </summary>
         public DataSet ExecuteCommand(String CommandText, Dictionary<string, object> parameters, ref Dictionary<string, object> outParameters)
         {
@@ -84,6 +84,7 @@ namespace TaskManager.DAL
                     cmdText.Parameters.AddWithValue(item.Key, (item.Value ?? DBNull.Value));
                 }
                 SqlParameter sqlParam = new SqlParameter();
+                List<SqlParameter> outSqlParams = new List<SqlParameter>();
                 foreach (var item in outParameters)
                 {
                     sqlParam = new SqlParameter();
@@ -93,6 +94,7 @@ namespace TaskManager.DAL
                     // to Int32, which throws if the procedure returns more than int.MaxValue.
                     sqlParam.DbType = DbType.Int64;
                     cmdText.Parameters.Add(sqlParam);
+                    outSqlParams.Add(sqlParam);
                 }
 
 
@@ -103,6 +105,10 @@ namespace TaskManager.DAL
                 // Output values are only populated after Fill has consumed all result sets, so
                 // this read must stay after Fill.
                 recordCount = Convert.ToInt32(sqlParam.Value);
+                foreach (SqlParameter item in outSqlParams)
+                {
+                    outParameters[item.ParameterName] = item.Value;
+                }
                 connection.Close();
             }
             return dataset;

@@ -33,6 +33,7 @@ namespace TaskManager.Tests
 
             Assert.Single(ds.Tables[0].Rows);
             Assert.Equal(2, TMData.recordCount);
+            Assert.Equal(2, System.Convert.ToInt32(outParameters["@recordCount"]));
         }
 
         [Fact]

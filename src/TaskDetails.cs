@@ -130,10 +130,8 @@ namespace TaskManager
                 }
                 else
                 {
-                    // Only the local copies are cleared here, so any ImageId or ImageName already
-                    // set on the task is still passed to the save.
-                    imageId = null;
-                    imageName = null;
+                    task.ImageId = null;
+                    task.ImageName = null;
                     task.ImagePath = null;
                 }
                 return SaveTaskManagerDetails(task);

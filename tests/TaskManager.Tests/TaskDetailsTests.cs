@@ -26,6 +26,9 @@ namespace TaskManager.Tests
             long unnamedId = new TaskDetails().SaveOrUpdateTaskImagesDetails(unnamed, ImageData, null, "cam.png");
             Assert.Equal(unnamed.ImageId, new TaskDetails().GetTaskDetailsById(unnamedId).ImageName);
             Assert.EndsWith(".png", unnamed.ImageId);
+            unnamed.ID = unnamedId;
+            new TaskDetails().SaveOrUpdateTaskImagesDetails(unnamed, "", null, null);
+            Assert.Null(new TaskDetails().GetTaskDetailsById(unnamedId).ImageId);
 
             note.ID = id;
             note.Description = "Text only";

@@ -15,7 +15,7 @@ CREATE PROCEDURE udp_UpdateTask(
     IN `@InspectionResult` VARCHAR(1000), IN `@ID_PI_ChecklistExecutionDetails` BIGINT, IN `@DueDate` DATETIME,
     IN `@ID_User_Internal_Owner` BIGINT, IN `@ID_User_External_Owner` BIGINT, IN `@CreateUserId` BIGINT,
     IN `@ModifiedUserId` BIGINT, IN `@Priority` INT, IN `@Severity` INT, IN `@isShowContactUsers` TINYINT(1),
-    IN `@ID_PI_TaskType` BIGINT, IN `@ID_TaskType` BIGINT, IN `@AgendamentorId` INT, IN `@BPMTaskId` BIGINT,
+    IN `@ID_PI_TaskType` BIGINT, IN `@AgendamentorId` INT, IN `@BPMTaskId` BIGINT,
     IN `@ParentTaskId` BIGINT, IN `@RootCause` TEXT, IN `@CorrectiveAction` TEXT, IN `@SubTaskCategory` INT,
     IN `@ISOClause` VARCHAR(200), IN `@ID_PI_Establishment` BIGINT, IN `@ID_PI_Contact` BIGINT, IN `@EntityID` BIGINT,
     IN `@ProductID` BIGINT, IN `@ID_PI_TaskWorkFlow` BIGINT, IN `@ID_PI_TaskWorkflowExecutionDetails` BIGINT,
@@ -43,7 +43,7 @@ BEGIN
         Priority = IFNULL(`@Priority`, Priority),
         Severity = IFNULL(`@Severity`, Severity),
         isShowContactUsers = IFNULL(`@isShowContactUsers`, isShowContactUsers),
-        ID_PI_TaskType = IFNULL(NULLIF(`@ID_PI_TaskType`, 0), IFNULL(`@ID_TaskType`, ID_PI_TaskType)),
+        ID_PI_TaskType = IFNULL(NULLIF(`@ID_PI_TaskType`, 0), ID_PI_TaskType),
         AgendamentorId_CH_tblAgendamentor = IFNULL(`@AgendamentorId`, AgendamentorId_CH_tblAgendamentor),
         ID_PI_BPMTaskDetails = IFNULL(`@BPMTaskId`, ID_PI_BPMTaskDetails),
         ParentTaskId = IFNULL(`@ParentTaskId`, ParentTaskId),
@@ -163,7 +163,7 @@ CREATE PROCEDURE udp_GetTaskManagerForTaskWorkFlowExecutionDetailCreation(IN `@I
 BEGIN
     SELECT T.ID, T.TaskTitle AS TaskName, T.DueDate, T.ID_User_Internal_Owner AS InternalUser, T.CreateUserId AS CreatedUser,
            V.AgendamentorId_CH_tblAgendamentor AS AgentID, P.WBS, T.IsNonConformity,
-           IFNULL(V.PIServiceTypeId_PI_tblMasterServicetype, 0) AS PIServiceTypeId,
+           V.PIServiceTypeId_PI_tblMasterServicetype AS PIServiceTypeId,
            TT.ID_PI_TaskWorkFlow AS TaskWorkFlowId, TT.ID_PI_EscalationWorkFlow AS EscalationWorkFlowId
     FROM TM_TASK T
     JOIN TM_vwTask V ON V.ID = T.ID

@@ -161,7 +161,7 @@ CREATE TABLE TM_TaskDetail (
 -- execution and detail, schedule, establishment and people. Priority and Severity stay numbers.
 CREATE VIEW TM_vwTask AS
 SELECT T.ID, T.TaskTitle, T.ID_TM_Status, S.Description AS TaskStatus, S.StatusType, T.InspectionResult,
-       T.ID_PI_ChecklistExecutionDetails, IFNULL(T.DueDate, T.CreationDate) AS DueDate,
+       T.ID_PI_ChecklistExecutionDetails, T.DueDate,
        T.ID_User_Internal_Owner, T.ID_User_External_Owner, T.CreateUserId, T.CreationDate, T.ModifiedDate,
        CED.QuestionID, CED.Question, CED.Answer, CED.ScaleValue, CED.ScaleColor, CED.ImediateLevel,
        CED.ID_PI_ChecklistExecution, CE.Checklist, CE.InspectionDate, CE.ID_PI_Project,

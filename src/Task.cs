@@ -291,11 +291,11 @@ namespace TaskManager
                 // image change type both depend on the values that were stored before this call.
                 if (task.ID_PI_ChecklistExecutionDetails != null && task.ID_PI_ChecklistExecutionDetails != 0)
                 {
-                    oldTask = GetTaskManager((long)task.ID_PI_ChecklistExecutionDetails, ID_BusinessVerticals);
+                    oldTask = GetTaskManager((long)task.ID_PI_ChecklistExecutionDetails, ID_BusinessVerticals) ?? new Task();
                 }
                 else if (task.ID != 0)
                 {
-                    oldTask = GetTaskManagerbyId(0, task.ID, ID_BusinessVerticals);
+                    oldTask = GetTaskManagerbyId(0, task.ID, ID_BusinessVerticals) ?? new Task();
                 }
                 Dictionary<string, object> inputOutputParamTask = new Dictionary<string, object>();
                 inputOutputParamTask.Add("@ID", task.ID);
@@ -311,7 +311,7 @@ namespace TaskManager
                 inputOutputParamTask.Add("@Priority", task.Priority);
                 inputOutputParamTask.Add("@Severity", task.Severity);
                 inputOutputParamTask.Add("@isShowContactUsers", task.isShowContactUsers);
-                inputOutputParamTask.Add("@ID_TaskType", task.ID_TaskType);
+                inputOutputParamTask.Add("@ID_PI_TaskType", task.ID_TaskType);
                 inputOutputParamTask.Add("@AgendamentorId", task.AgendamentorId_CH_tblAgendamentor);
                 inputOutputParamTask.Add("@BPMTaskId", task.ID_PI_BPMTaskDetails);
                 inputOutputParamTask.Add("@RootCause", task.RootCause);
@@ -320,6 +320,7 @@ namespace TaskManager
                 TMData oTMData = new TMData();
                 long taskId = 0;
                 int k = 0;
+                bool isStatusChangeLogged = false;
 
                 taskId = oTMData.ExecuteScalar(PROC_TASKMANAGER, inputOutputParamTask);
 
@@ -368,15 +369,14 @@ namespace TaskManager
                     }
 
                     // A status-change log row is written only when the stored StatusType, trimmed,
-                    // differs from the incoming one, and only when the save returned an id. The
-                    // check runs once per item in taskDetails, so a list of n items writes n log
-                    // rows. An empty list writes none.
-                    if (oldTask != null && oldTask.StatusType != null && oldTask.StatusType.Trim() != task.StatusType.Trim() && taskId > 0)
+                    // differs from the incoming one, and only when the save returned an id. It is
+                    // written once, with the first item's author. An empty list writes none.
+                    if (!isStatusChangeLogged && oldTask != null && oldTask.StatusType != null && oldTask.StatusType.Trim() != task.StatusType.Trim() && taskId > 0)
                     {
-                        // td is the same object as taskDetailsList, not a copy. Setting
-                        // Description and ID_TM_Status here overwrites the caller's list item
-                        // after it has been saved.
-                        TaskDetails td = taskDetailsList;
+                        // td is a new row, so the caller's list item keeps its own text.
+                        TaskDetails td = new TaskDetails();
+                        td.CreateUserId_Internal = taskDetailsList.CreateUserId_Internal;
+                        td.CreateUserId_External = taskDetailsList.CreateUserId_External;
                         td.ID_TM_Task = taskId;
                         // The log row is stamped with the old status id, while its text names both
                         // the old and the new status.
@@ -395,6 +395,7 @@ namespace TaskManager
                             td.ImageChangeType = "N";
 
                         td.SaveOrUpdateTaskManagerDetails(td, "");
+                        isStatusChangeLogged = true;
                     }
                 }
                 return oTask1;
@@ -923,7 +924,7 @@ namespace TaskManager
                                     ID_TM_Status = item.Field<long?>("ID_TM_Status"),
                                     InspectionResult = item.Field<string>("InspectionResult"),
                                     ID_PI_ChecklistExecutionDetails = item.Field<long?>("ID_PI_ChecklistExecutionDetails"),
-                                    DueDate = item.Field<DateTime>("DueDate"),
+                                    DueDate = item.Field<DateTime?>("DueDate"),
                                     ID_User_Internal_Owner = item.Field<long?>("ID_User_Internal_Owner"),
                                     ID_User_External_Owner = item.Field<long?>("ID_User_External_Owner"),
                                     CreationDate = item.Field<DateTime>("CreationDate"),
@@ -1094,7 +1095,7 @@ namespace TaskManager
                                 ID_TM_Status = item.Field<long?>("ID_TM_Status"),
                                 InspectionResult = item.Field<string>("InspectionResult"),
                                 ID_PI_ChecklistExecutionDetails = item.Field<object>("ID_PI_ChecklistExecutionDetails") != null ? item.Field<long>("ID_PI_ChecklistExecutionDetails") : (long?)null,
-                                DueDate = item.Field<DateTime>("DueDate"),
+                                DueDate = item.Field<DateTime?>("DueDate"),
                                 ID_User_Internal_Owner = item.Field<long?>("ID_User_Internal_Owner"),
                                 ID_User_External_Owner = item.Field<long?>("ID_User_External_Owner"),
                                 CreationDate = item.Field<DateTime>("CreationDate"),
@@ -1247,7 +1248,7 @@ namespace TaskManager
                                     TaskStatus = item.Field<string>("Status"),
                                     StatusType = item.Field<string>("StatusType"),
                                     InspectionResult = item.Field<string>("InspectionResult"),
-                                    DueDate = item.Field<DateTime>("DueDate"),
+                                    DueDate = item.Field<DateTime?>("DueDate"),
                                     lstTaskDetails = loDetails.GetAllTaskDetailsIPAD(item.Field<long>("ID"), 0),
                                     Question = item.Field<string>("Question"),
                                     AgendamentorId_CH_tblAgendamentor = item.Field<object>("AgendamentorId_CH_tblAgendamentor") != null ? item.Field<int>("AgendamentorId_CH_tblAgendamentor") : (int?)null,
@@ -1329,7 +1330,7 @@ namespace TaskManager
                                     TaskStatus = item.Field<string>("Status"),
                                     StatusType = item.Field<string>("StatusType"),
                                     InspectionResult = item.Field<string>("InspectionResult"),
-                                    DueDate = item.Field<DateTime>("DueDate"),
+                                    DueDate = item.Field<DateTime?>("DueDate"),
                                     lstTaskDetails = loDetails.GetAllTaskDetailsIPAD(item.Field<long>("ID"), 0),
                                     Question = item.Field<string>("Question"),
                                     AgendamentorId_CH_tblAgendamentor = item.Field<object>("AgendamentorId_CH_tblAgendamentor") != null ? item.Field<int>("AgendamentorId_CH_tblAgendamentor") : (int?)null,
@@ -1798,7 +1799,7 @@ namespace TaskManager
                             AgendamentorId_CH_tblAgendamentor = item.Field<int?>("AgentID"),
                             WBS = item.Field<string>("WBS"),
                             IsNonConformity = item.Field<bool>("IsNonConformity"),
-                            ServiceTypeId = ((int?)item.Field<int>("PIServiceTypeId")) ?? 0,
+                            ServiceTypeId = item.Field<int?>("PIServiceTypeId") ?? 0,
                             TaskWorkFlowId = item.Field<long?>("TaskWorkFlowId"),
                             EscalationWorkFlowId = item.Field<long?>("EscalationWorkFlowId")
                         }).FirstOrDefault();

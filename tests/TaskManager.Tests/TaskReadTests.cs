@@ -100,6 +100,8 @@ namespace TaskManager.Tests
             Assert.Equal("WBS-read", task.WBS);
             Assert.Equal(4, task.ServiceTypeId);
             Assert.False(task.IsNonConformity);
+            long standalone = new Task().SaveOrUpdateTask(1, new Task { TaskTitle = "No schedule", ID_TM_Status = 1 }, 1).ID;
+            Assert.Equal(0, new Task().GetTaskListForTaskWorkFlowExecutionDetailsCreation(standalone).ServiceTypeId);
         }
     }
 }

@@ -61,18 +61,27 @@ namespace TaskManager.Tests
             Task task = inspection.NewTask("Paint the wall");
             task.ID_PI_ChecklistExecutionDetails = null;
             task.StatusType = "N";
+            task.ID_TaskType = 2;
             Task saved = new Task().SaveOrUpdateTaskManagerList(1, task, new List<TaskDetails>(), 1);
             Assert.Equal("Open", saved.TaskStatus);
+            Assert.Equal("Preventive action", saved.TaskTypeDescription);
 
             task.ID = saved.ID;
             task.StatusType = "C";
-            Task changed = new Task().SaveOrUpdateTaskManagerList(1, task, new List<TaskDetails> { new TaskDetails { Description = "Painted", CreateUserId_Internal = inspection.OwnerId } }, 1);
+            List<TaskDetails> items = new List<TaskDetails> { new TaskDetails { Description = "Painted", CreateUserId_Internal = inspection.OwnerId }, new TaskDetails { Description = "Cleaned up" } };
+            Task changed = new Task().SaveOrUpdateTaskManagerList(1, task, items, 1);
 
             Assert.Equal("Completed", changed.TaskStatus);
             List<TaskDetails> notes = new Task().GetAllTaskDetails(saved.ID);
-            Assert.Equal(new[] { "Painted", "Open is Changed to Completed" }, notes.Select(n => n.Description));
+            // One log note for the change, whatever the list's length; the caller's items keep their text.
+            Assert.Equal(new[] { "Painted", "Open is Changed to Completed", "Cleaned up" }, notes.Select(n => n.Description));
+            Assert.Equal("Painted", items[0].Description);
             // The log note carries the status it leaves, and the type of an open task's pictures.
             Assert.Equal(new object[] { 1L, "B" }, Db.Query("select ID_TM_Status, ImageChangeType from TM_TaskDetail where ID = @p0", notes[1].ID).Rows[0].ItemArray);
+
+            // A checklist detail that has no task yet gets one, with its note.
+            Task first = new Task().SaveOrUpdateTaskManagerList(1, inspection.NewTask("Sweep"), new List<TaskDetails> { new TaskDetails { Description = "Started" } }, 1);
+            Assert.Equal(new[] { "Started" }, new Task().GetAllTaskDetails(first.ID).Select(n => n.Description));
         }
 
         [Fact]
@@ -85,11 +94,13 @@ namespace TaskManager.Tests
             task.ISOClause = "7.1";
             task.HorizontalDescription = "All stores";
             task.ID_TaskType = 2;
+            task.DueDate = null;
             Task saved = new Task().SaveOrUpdateTask(1, task, 1);
 
             Assert.Equal("Replace the lamp", saved.TaskTitle);
             Assert.Equal("Old lamp", saved.RootCause);
             Assert.Equal("Preventive action", saved.TaskTypeDescription);
+            Assert.Null(saved.DueDate);
 
             Task update = new Task { ID = saved.ID, CorrectiveAction = "New lamp" };
             Task updated = new Task().SaveOrUpdateTask(1, update, 1);
@@ -105,7 +116,10 @@ namespace TaskManager.Tests
         public void TaskTypeComesFromTheChecklistConfiguration()
         {
             Inspection inspection = new Inspection("type");
-            Task saved = new Task().SaveOrUpdateTask(1, inspection.NewTask("Train the staff"), 1);
+            Task task = inspection.NewTask("Train the staff");
+            task.DueDate = null;
+            Task saved = new Task().SaveOrUpdateTask(1, task, 1);
+            Assert.Null(saved.DueDate);
             long configurationId = Db.Insert("insert into PI_ChecklistConfiguration (ID_PI_TaskType) values (3)");
 
             Assert.True(new Task().UpdateTaskType(inspection.DetailId, configurationId));

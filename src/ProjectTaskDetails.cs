@@ -41,9 +41,6 @@ namespace TaskManager
         /// <returns>Returns list of ProjectTask Details.</returns>
         public List<ProjectTaskDetails> GetProjectTaskDetails(int ProjectID)
         {
-            // Any failure, including a missing table or a column that is null or of another type,
-            // is swallowed and yields an empty list, so callers cannot tell an error from a
-            // project with no tasks.
             try
             {
                 Dictionary<string, object> spMappings = new Dictionary<string, object>() { 
@@ -76,7 +73,7 @@ namespace TaskManager
             }
             catch (Exception e)
             {
-                return new List<ProjectTaskDetails>();
+                throw e;
             }
 
         }

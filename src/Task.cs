@@ -1107,7 +1107,7 @@ namespace TaskManager
                                 Checklist = item.Field<string>("Checklist"),
                                 Loja = item.Field<string>("NameofEstablishment"),
                                 InspectionCode = item.Field<string>("InspectionCode"),
-                                AsignTo = item.Field<string>("Inspector"),
+                                AsignTo = item.Field<string>("AssignedTo"),
                                 // udp_GetTask gives the priority and severity as codes,
                                 // GetTaskbyId as numbers.
                                 Priority = executionDetailsID > 0 ? GetPriorityValue(item.Field<string>("Priority")) : Convert.ToInt32(item.Field<string>("Priority")),

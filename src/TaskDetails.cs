@@ -354,9 +354,9 @@ namespace TaskManager
                     tasknew.CreateUserId_Internal = item.CreateUserId_Internal;
                     tasknew.CreationDate = item.CreationDate;
                     tasknew.ID_TM_Status = item.ID_TM_Status;
-                    // Rows stay ordered newest first by ID, so the note's own row can appear after
-                    // its replies. A row with no image still adds an entry, with ImagePath empty.
-                    foreach (TaskDetails images in taskDetails.Where(a=>a.ParentId==item.ID || a.ID==item.ID).ToList())
+                    // The note's own row comes first, then its replies, oldest first. A row with no
+                    // image still adds an entry, with ImagePath empty.
+                    foreach (TaskDetails images in taskDetails.Where(a=>a.ParentId==item.ID || a.ID==item.ID).OrderBy(a => a.ID).ToList())
                     {
                         
                             Images image = new Images();
@@ -378,23 +378,25 @@ namespace TaskManager
         }
 
         /// <summary>
-        /// Removes each note's image file before the database delete, so a failed delete leaves
-        /// rows pointing at missing files. Only top-level notes are listed (ParentId 0), so reply
-        /// images are not removed here.
+        /// Removes each note's image file, and those of its replies, before the database delete, so
+        /// a failed delete leaves rows pointing at missing files.
         /// </summary>
         public bool DeleteTaskDetail(int technicianId, long taskId)
         {
             try
             {
                 List<TaskDetails> taskDetails = new List<TaskDetails>();
-                taskDetails = GetAllTaskDetails(taskId, 0);
+                taskDetails = GetAllTaskDetailsIPAD(taskId, 0);
                 string filePath = string.Empty;
                 foreach (TaskDetails task in taskDetails)
                 {
-                    filePath = Utility.GetFilePath(task.ImageId, Utility.FileType.TaskManagerImages);
-                    if (File.Exists(filePath))
+                    foreach (Images image in task.lstImages)
                     {
-                        File.Delete(filePath);
+                        filePath = Utility.GetFilePath(image.ImageId, Utility.FileType.TaskManagerImages);
+                        if (File.Exists(filePath))
+                        {
+                            File.Delete(filePath);
+                        }
                     }
                 }
                 Dictionary<string, object> spMappings = new Dictionary<string, object>() { 
@@ -417,8 +419,8 @@ namespace TaskManager
         }
 
         /// <summary>
-        /// Removes the image file for a single row and then deletes that row. The lookup returns
-        /// null for an unknown id, so an unknown id throws when the image path is read.
+        /// Removes the image file for a single row and then deletes that row. An unknown id has no
+        /// file, and the delete reports false.
         /// </summary>
         public bool DeleteTaskDetailById(int technicianId, long id)
         {
@@ -427,7 +429,7 @@ namespace TaskManager
                 TaskDetails taskDetails = new TaskDetails();
                 taskDetails = GetTaskDetailsById(id);
                 string filePath = string.Empty;
-                filePath = Utility.GetFilePath(taskDetails.ImageId, Utility.FileType.TaskManagerImages);
+                filePath = Utility.GetFilePath(taskDetails?.ImageId, Utility.FileType.TaskManagerImages);
                 if (File.Exists(filePath))
                 {
                     File.Delete(filePath);

@@ -56,9 +56,10 @@ namespace TaskManager
         {
             try
             {
-                BinaryWriter bw = new BinaryWriter(File.Open(GetFilePath(fileName, fileType), FileMode.Create));
-                bw.Write(fileBytes);
-                bw.Close();
+                using (BinaryWriter bw = new BinaryWriter(File.Open(GetFilePath(fileName, fileType), FileMode.Create)))
+                {
+                    bw.Write(fileBytes);
+                }
                 return 0;
             }
             catch (Exception Ex)

@@ -52,7 +52,7 @@ namespace TaskManager.Tests
             Assert.Equal(2, details.GetAllTaskDetails(taskId, 0)[1].ImageCount);
             Assert.Equal(new[] { reply }, details.GetAllTaskDetails(taskId, first).Select(n => n.ID));
             TaskDetails tablet = details.GetAllTaskDetailsIPAD(taskId, 0).Single(n => n.ID == first);
-            Assert.Equal(new[] { "b.jpg", "a.jpg" }, tablet.lstImages.Select(i => i.ImageName));
+            Assert.Equal(new[] { "a.jpg", "b.jpg" }, tablet.lstImages.Select(i => i.ImageName));
             Assert.Empty(details.GetAllTaskDetails(-1, 0));
         }
 

@@ -68,7 +68,7 @@ namespace TaskManager.Tests
             Assert.Equal(2, task.Severity);
             Assert.Equal(inspection.DetailId, task.ID_PI_ChecklistExecutionDetails);
             TaskDetails withImages = task.lstTaskDetails.Single(n => n.Description == "Before");
-            Assert.Equal(new[] { "2.jpg", "1.jpg" }, withImages.lstImages.Select(i => i.ImageName));
+            Assert.Equal(new[] { "1.jpg", "2.jpg" }, withImages.lstImages.Select(i => i.ImageName));
             Assert.All(withImages.lstImages, i => Assert.True(File.Exists(i.ImagePath)));
             Task byDetail = new Task().GetTaskManagerbyId(inspection.DetailId, 0, 1);
             Assert.Equal(saved.ID, byDetail.ID);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using TaskManager.DAL;
 using System.Data;
 using System.Configuration;

@@ -27,7 +27,7 @@ namespace TaskManager
 
         #region Constants
 
-        private const string PROC_GET_PRODUCTTASKDETAILS = "udp_GetProjectTaskDetail";
+        private const string PROC_GET_PROJECTTASKDETAILS = "udp_GetProjectTaskDetail";
 
         #endregion
 
@@ -48,12 +48,12 @@ namespace TaskManager
                     };
 
                 DAL.TMData objDataAccess = new DAL.TMData();
-                DataSet productTaskDetailsDetails = objDataAccess.ExecuteCommand(PROC_GET_PRODUCTTASKDETAILS, spMappings);
+                DataSet projectTaskData = objDataAccess.ExecuteCommand(PROC_GET_PROJECTTASKDETAILS, spMappings);
 
                 // Field<long> throws on a DBNull value, so ID, ID_TM_Task, ID_TM_STATUS and
                 // ID_PI_ChecklistExecutionDetails must never be null in the result set. Rows are
                 // newest first by ID.
-                var decatoldata = productTaskDetailsDetails.Tables[0].AsEnumerable().OrderByDescending(item => item.Field<long>("ID"))
+                var projectTasks = projectTaskData.Tables[0].AsEnumerable().OrderByDescending(item => item.Field<long>("ID"))
                 .Select(item => new ProjectTaskDetails
                 {
                     ID = item.Field<long>("ID"),
@@ -69,7 +69,7 @@ namespace TaskManager
                     CreationDate = item.Field<DateTime?>("CreationDate"),
                     ModifiedDate = item.Field<DateTime?>("ModifiedDate")
                 }).ToList();
-                return decatoldata;
+                return projectTasks;
             }
             catch (Exception e)
             {

@@ -908,8 +908,8 @@ namespace TaskManager
                     getTask.Add("@ID_PI_ChecklistExecutionDetails", executionDetailsId);
                     getTask.Add("@businessverticalId", ID_BusinessVerticals);
 
-                    TMData oMDData = new TMData();
-                    DataSet ds = oMDData.ExecuteCommand(PROC_GET_TASKMANAGER, getTask);
+                    TMData oTMData = new TMData();
+                    DataSet ds = oTMData.ExecuteCommand(PROC_GET_TASKMANAGER, getTask);
 
                     Task task = new Task();
                     if (ds.Tables.Count > 0)
@@ -999,7 +999,7 @@ namespace TaskManager
             try
             {
                 DataSet ds;
-                TMData oMDData = new TMData();
+                TMData oTMData = new TMData();
                 Dictionary<string, object> getTask = new Dictionary<string, object>();
                 if (taskId > 0)
                 {
@@ -1008,7 +1008,7 @@ namespace TaskManager
                     getTask.Add("@taskActivityId", 0);
                     getTask.Add("@businessverticalId", ID_BusinessVerticals);
 
-                    ds = oMDData.ExecuteCommand("GetTaskbyId", getTask);
+                    ds = oTMData.ExecuteCommand("GetTaskbyId", getTask);
                 }
                 else
                 {
@@ -1019,7 +1019,7 @@ namespace TaskManager
                     // @TaskId is always 0 on this branch, because it is only reached when taskId
                     // is not positive.
                     getTask.Add("@TaskId", taskId);
-                    ds = oMDData.ExecuteCommand(PROC_GET_TASKMANAGER, getTask);
+                    ds = oTMData.ExecuteCommand(PROC_GET_TASKMANAGER, getTask);
                 }
                 Task task = new Task();
                 if (ds.Tables.Count > 0)
@@ -1057,7 +1057,7 @@ namespace TaskManager
             try
             {
                 DataSet ds;
-                TMData oMDData = new TMData();
+                TMData oTMData = new TMData();
                 Dictionary<string, object> getTask = new Dictionary<string, object>();
                 if (executionDetailsID > 0)
                 {
@@ -1067,7 +1067,7 @@ namespace TaskManager
                         getTask.Add("@ID_PI_ChecklistExecutionDetails", executionDetailsID);
                         getTask.Add("@businessverticalId", ID_BusinessVerticals);
 
-                        ds = oMDData.ExecuteCommand(PROC_GET_TASKMANAGER, getTask);
+                        ds = oTMData.ExecuteCommand(PROC_GET_TASKMANAGER, getTask);
                     }
                 }
                 else
@@ -1078,7 +1078,7 @@ namespace TaskManager
                         getTask.Add("@taskActivityId", 0);
                         getTask.Add("@businessverticalId", ID_BusinessVerticals);
 
-                        ds = oMDData.ExecuteCommand("GetTaskbyId", getTask);
+                        ds = oTMData.ExecuteCommand("GetTaskbyId", getTask);
                     }
                 }
 

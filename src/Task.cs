@@ -847,7 +847,6 @@ namespace TaskManager
 
                 TMData oTMData = new TMData();
                 DataSet ds = oTMData.ExecuteCommand(PROC_GET_TASKMANAGERDETAILS, inputOutputParam);
-                List<TaskDetails> lstTaskDetails = new List<TaskDetails>();
 
                 return (from item in ds.Tables[0].AsEnumerable().OrderBy(item => item.Field<long>("ID"))
                         select new TaskDetails
@@ -1021,7 +1020,6 @@ namespace TaskManager
                     getTask.Add("@TaskId", taskId);
                     ds = oTMData.ExecuteCommand(PROC_GET_TASKMANAGER, getTask);
                 }
-                Task task = new Task();
                 if (ds.Tables.Count > 0)
                 {
 
@@ -1392,7 +1390,6 @@ namespace TaskManager
                 inputOutputParam.Add("@ScheduleId", scheduleId);
                 inputOutputParam.Add("@businessverticalId", ID_BusinessVerticals);
                 TMData oTMData = new TMData();
-                TaskDetails loDetails = new TaskDetails();
                 DataSet ds = oTMData.ExecuteCommand(PROC_GETALL_TASKMANAGER_REPORT
                                                                 , inputOutputParam, ref inputOutputParamCount);
 
@@ -1429,7 +1426,6 @@ namespace TaskManager
                     }
                 }
 
-                List<Task> listTask = new List<Task>();
                 if (ds.Tables.Count > 0)
                 {
                     // The data set is returned with its column names already translated, so
@@ -1472,7 +1468,6 @@ namespace TaskManager
                     inputOutputParam.Add("@businessverticalId", ID_BusinessVerticals);
                 }
 
-                TaskDetails loDetails = new TaskDetails();
                 DataSet ds = oTMData.ExecuteCommand(PROC_GETALL_TASKMANAGER_REPORT_WITH_IMAGES
                                                    , inputOutputParam, ref inputOutputParamCount);
 
@@ -1490,7 +1485,6 @@ namespace TaskManager
                     }
                 }
 
-                List<Task> listTask = new List<Task>();
                 if (ds.Tables.Count > 0)
                 {
                     return ds;
@@ -1551,9 +1545,7 @@ namespace TaskManager
                 inputOutputParam.Add("@MyInspections", myInspections);
                 inputOutputParamCount.Add("@recordCount", 0);
                 TMData oTMData = new TMData();
-                TaskDetails loDetails = new TaskDetails();
                 DataSet ds = oTMData.ExecuteCommand(procName, inputOutputParam, ref inputOutputParamCount);
-                List<Task> listTask = new List<Task>();
                 if (ds.Tables.Count > 0)
                 {
                     dtTask = ds.Tables[0];
@@ -1617,9 +1609,7 @@ namespace TaskManager
                 inputOutputParam.Add("@businessverticalId", ID_BusinessVerticals);
                 inputOutputParamCount.Add("@recordCount", 0);
                 TMData oTMData = new TMData();
-                TaskDetails loDetails = new TaskDetails();
                 DataSet ds = oTMData.ExecuteCommand(procName, inputOutputParam, ref inputOutputParamCount);
-                List<Task> listTask = new List<Task>();
                 if (ds.Tables.Count > 0)
                 {
                     dtTask = ds.Tables[0];
@@ -1780,7 +1770,6 @@ namespace TaskManager
             try
             {
                 TMData oTMData = new TMData();
-                Task oTask = new Task();
 
                 Dictionary<string, object> inputOutputParam = new Dictionary<string, object>();
                 inputOutputParam.Add("@ID_TM_Task", ID_TM_Task);

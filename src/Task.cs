@@ -204,11 +204,10 @@ namespace TaskManager
                 inputOutputParamTask.Add("@RootCause", task.RootCause);
                 inputOutputParamTask.Add("@CorrectiveAction", task.CorrectiveAction);
                 inputOutputParamTask.Add("@SubTaskCategory", task.SubTaskCategory);
-                long taskId = 0;
                 // One procedure handles both insert and update. The scalar it returns is taken as
                 // the task id and used for every image detail saved below. Images are only saved
                 // when that id is positive.
-                taskId = oTMData.ExecuteScalar(PROC_TASKMANAGER, inputOutputParamTask);
+                long taskId = oTMData.ExecuteScalar(PROC_TASKMANAGER, inputOutputParamTask);
 
                 long? parentId = null;
                 int k = 0;
@@ -256,7 +255,7 @@ namespace TaskManager
                 // Reloading by checklist execution detail returns the task linked to that detail.
                 // Otherwise the reload uses the id the procedure returned, so a newly inserted
                 // task comes back with its generated id and its details.
-                Task oTask1 = new Task();
+                Task oTask1;
                 if (task.ID_PI_ChecklistExecutionDetails != null && task.ID_PI_ChecklistExecutionDetails != 0)
                 {
                     oTask1 = GetTaskManager((long)task.ID_PI_ChecklistExecutionDetails, ID_BusinessVerticals);
@@ -317,15 +316,14 @@ namespace TaskManager
                 inputOutputParamTask.Add("@CorrectiveAction", task.CorrectiveAction);
 
                 TMData oTMData = new TMData();
-                long taskId = 0;
                 int k = 0;
                 bool isStatusChangeLogged = false;
 
-                taskId = oTMData.ExecuteScalar(PROC_TASKMANAGER, inputOutputParamTask);
+                long taskId = oTMData.ExecuteScalar(PROC_TASKMANAGER, inputOutputParamTask);
 
                 // The reload happens before the detail loop so the status-change text can use the
                 // status name as it is after the save.
-                Task oTask1 = new Task();
+                Task oTask1;
                 if (task.ID_PI_ChecklistExecutionDetails != null && task.ID_PI_ChecklistExecutionDetails != 0)
                 {
                     oTask1 = GetTaskManager((long)task.ID_PI_ChecklistExecutionDetails, ID_BusinessVerticals);
@@ -461,10 +459,9 @@ namespace TaskManager
                     inputOutputParamTask.Add("@Id_TM_Status", task.ID_TM_Status);
 
                     TMData oTMData = new TMData();
-                    long taskId = 0;
-                    taskId = oTMData.ExecuteScalar(PROC_TASKMANAGER, inputOutputParamTask);
+                    long taskId = oTMData.ExecuteScalar(PROC_TASKMANAGER, inputOutputParamTask);
 
-                    Task oTask1 = new Task();
+                    Task oTask1;
                     // The reload prefers the checklist execution detail link. For a standalone
                     // task it uses the id the procedure returned.
                     if (task.ID_PI_ChecklistExecutionDetails != null && task.ID_PI_ChecklistExecutionDetails != 0)
@@ -517,10 +514,9 @@ namespace TaskManager
         {
             try
             {
-                Task task = new Task();
                 TaskDetails taskdetails = new TaskDetails();
                 // The lookup passes business vertical 0, whatever vertical the task belongs to.
-                task = GetTaskManager(checklistExecutionDetatisId, 0);
+                Task task = GetTaskManager(checklistExecutionDetatisId, 0);
                 if (task != null)
                 {
                     bool IsDeletedTaskDetails = taskdetails.DeleteTaskDetail(technicianId, task.ID);

@@ -316,12 +316,10 @@ namespace TaskManager
                 DAL.TMData objDataAccess = new DAL.TMData();
                 DataSet taskDetailsDetails = objDataAccess.ExecuteCommand(PROC_GET_TASKMANAGERDETAILS, spMappings);
 
-                List<TaskDetails> taskDetails = new List<TaskDetails>();
                 List<TaskDetails> taskDetailsNew = new List<TaskDetails>();
-                List<Images> lstImages = new List<Images>();
                 // Unlike GetAllTaskDetails, this reads Tables[0] without first checking that a
                 // table came back.
-                taskDetails = taskDetailsDetails.Tables[0].AsEnumerable().OrderByDescending(item => item.Field<long>("ID"))
+                List<TaskDetails> taskDetails = taskDetailsDetails.Tables[0].AsEnumerable().OrderByDescending(item => item.Field<long>("ID"))
                     .Select(item => new TaskDetails
                     {
                         ID = item.Field<long>("ID"),
@@ -342,7 +340,7 @@ namespace TaskManager
                 foreach (TaskDetails item in taskDetails.Where(a => !a.ParentId.HasValue).ToList())
                 {
                     TaskDetails tasknew = new TaskDetails();
-                    lstImages = new List<Images>();
+                    List<Images> lstImages = new List<Images>();
                     tasknew.ID = item.ID;
                     tasknew.ID_TM_Task = item.ID_TM_Task;
                     tasknew.Description = item.Description;
@@ -384,14 +382,12 @@ namespace TaskManager
         {
             try
             {
-                List<TaskDetails> taskDetails = new List<TaskDetails>();
-                taskDetails = GetAllTaskDetailsIPAD(taskId, 0);
-                string filePath = string.Empty;
+                List<TaskDetails> taskDetails = GetAllTaskDetailsIPAD(taskId, 0);
                 foreach (TaskDetails task in taskDetails)
                 {
                     foreach (Images image in task.lstImages)
                     {
-                        filePath = Utility.GetFilePath(image.ImageId, Utility.FileType.TaskManagerImages);
+                        string filePath = Utility.GetFilePath(image.ImageId, Utility.FileType.TaskManagerImages);
                         if (File.Exists(filePath))
                         {
                             File.Delete(filePath);
@@ -425,10 +421,8 @@ namespace TaskManager
         {
             try
             {
-                TaskDetails taskDetails = new TaskDetails();
-                taskDetails = GetTaskDetailsById(id);
-                string filePath = string.Empty;
-                filePath = Utility.GetFilePath(taskDetails?.ImageId, Utility.FileType.TaskManagerImages);
+                TaskDetails taskDetails = GetTaskDetailsById(id);
+                string filePath = Utility.GetFilePath(taskDetails?.ImageId, Utility.FileType.TaskManagerImages);
                 if (File.Exists(filePath))
                 {
                     File.Delete(filePath);

@@ -154,16 +154,6 @@ namespace TaskManager.DAL
             using (SqlConnection connection = new SqlConnection(ConnectionString)) // Create the connection
             {
                 connection.Open();
-                SqlCommand cmdText = new SqlCommand();
-                cmdText.CommandText = CommandText;
-                cmdText.CommandType = CommandType.StoredProcedure;
-                foreach (var item in parameters)
-                {
-                    cmdText.Parameters.AddWithValue(item.Key, (item.Value ?? DBNull.Value));
-                }
-                
-                // Only this second command is executed; cmdText is built with the same parameters
-                // but never run.
                 SqlCommand cmd = new SqlCommand(CommandText, connection);
                 cmd.CommandType = CommandType.StoredProcedure;
                 foreach (KeyValuePair<string, object> item in parameters)

@@ -224,9 +224,8 @@ namespace TaskManager
                         // object before each save. Every image reuses that one object, and only
                         // the image data, name and id arguments change per call.
                         taskDetails.ID_TM_Task = taskId;
-                        // The image change type here follows the status being saved, which line
-                        // 154 looked up: "N" gives "B", "C" gives "A", and anything else gives
-                        // "N".
+                        // The image change type here follows the status being saved, as looked up
+                        // above: "N" gives "B", "C" gives "A", and anything else gives "N".
                         if (task.StatusType == "N")
                             taskDetails.ImageChangeType = "B";
                         else if (task.StatusType == "C")
@@ -235,9 +234,7 @@ namespace TaskManager
                             taskDetails.ImageChangeType = "N";
 
                         taskDetails.ID_TM_Status = task.ID_TM_Status;
-                        taskDetails.ID_TM_Task = taskId;
                         taskDetails.ParentId = parentId;
-                        taskDetails.ID_TM_Status = task.ID_TM_Status;
                         var detailId = oTaskDetails.SaveOrUpdateTaskImagesDetails(taskDetails, img.imageData, img.ImageName, img.ImageId);
 
                         // Only the first image saved in this call becomes the parent. That image

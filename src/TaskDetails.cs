@@ -69,11 +69,7 @@ namespace TaskManager
                     task.ImageId = uniqueId + extension;
                     // A client-supplied display name is kept; only a missing name falls back to
                     // the generated file id.
-                    if (!string.IsNullOrEmpty(task.ImageName))
-                    {
-                        task.ImageName = task.ImageName;
-                    }
-                    else
+                    if (string.IsNullOrEmpty(task.ImageName))
                     {
                         task.ImageName = uniqueId + extension;
                     }

@@ -1084,7 +1084,7 @@ namespace TaskManager
                                 TaskTitle = item.Field<string>("TaskTitle"),
                                 ID_TM_Status = item.Field<long?>("ID_TM_Status"),
                                 InspectionResult = item.Field<string>("InspectionResult"),
-                                ID_PI_ChecklistExecutionDetails = item.Field<object>("ID_PI_ChecklistExecutionDetails") != null ? item.Field<long>("ID_PI_ChecklistExecutionDetails") : (long?)null,
+                                ID_PI_ChecklistExecutionDetails = item.Field<long?>("ID_PI_ChecklistExecutionDetails"),
                                 DueDate = item.Field<DateTime?>("DueDate"),
                                 ID_User_Internal_Owner = item.Field<long?>("ID_User_Internal_Owner"),
                                 ID_User_External_Owner = item.Field<long?>("ID_User_External_Owner"),
@@ -1231,7 +1231,7 @@ namespace TaskManager
                                 select new Task
                                 {
                                     ID = item.Field<long>("ID"),
-                                    ID_PI_ChecklistExecutionDetails = item.Field<object>("ID_PI_ChecklistExecutionDetails") != null ? item.Field<long>("ID_PI_ChecklistExecutionDetails") : (long?)null,
+                                    ID_PI_ChecklistExecutionDetails = item.Field<long?>("ID_PI_ChecklistExecutionDetails"),
                                     ScheduleCode = item.Field<string>("InspectionCode"),
                                     TaskTitle = item.Field<string>("TaskTitle"),
                                     AsignTo = item.Field<string>("AssignedTo"),
@@ -1241,12 +1241,12 @@ namespace TaskManager
                                     DueDate = item.Field<DateTime?>("DueDate"),
                                     lstTaskDetails = loDetails.GetAllTaskDetailsIPAD(item.Field<long>("ID"), 0),
                                     Question = item.Field<string>("Question"),
-                                    AgendamentorId_CH_tblAgendamentor = item.Field<object>("AgendamentorId_CH_tblAgendamentor") != null ? item.Field<int>("AgendamentorId_CH_tblAgendamentor") : (int?)null,
+                                    AgendamentorId_CH_tblAgendamentor = item.Field<int?>("AgendamentorId_CH_tblAgendamentor"),
                                     Priority = GetPriorityValue(item.Field<string>("Priority")),
                                     Severity = GetSeverityValue(item.Field<string>("Severity")),
-                                    ID_User_Internal_Owner = item.Field<object>("ID_User_Internal_Owner") != null ? item.Field<long>("ID_User_Internal_Owner") : (long?)null,
+                                    ID_User_Internal_Owner = item.Field<long?>("ID_User_Internal_Owner"),
                                     isShowContactUsers = item.Field<Boolean>("isShowContactUsers"),
-                                    ID_TaskType = item.Field<object>("ID_PI_TaskType") != null ? item.Field<long>("ID_PI_TaskType") : (long?)null,
+                                    ID_TaskType = item.Field<long?>("ID_PI_TaskType"),
                                     TaskDescription = item.Field<string>("TaskTypeDescription")
                                 }).ToList();
 
@@ -1313,7 +1313,7 @@ namespace TaskManager
                                 select new Task
                                 {
                                     ID = item.Field<long>("ID"),
-                                    ID_PI_ChecklistExecutionDetails = item.Field<object>("ID_PI_ChecklistExecutionDetails") != null ? item.Field<long>("ID_PI_ChecklistExecutionDetails") : (long?)null,
+                                    ID_PI_ChecklistExecutionDetails = item.Field<long?>("ID_PI_ChecklistExecutionDetails"),
                                     ScheduleCode = item.Field<string>("InspectionCode"),
                                     TaskTitle = item.Field<string>("TaskTitle"),
                                     AsignTo = item.Field<string>("AssignedTo"),
@@ -1323,12 +1323,12 @@ namespace TaskManager
                                     DueDate = item.Field<DateTime?>("DueDate"),
                                     lstTaskDetails = loDetails.GetAllTaskDetailsIPAD(item.Field<long>("ID"), 0),
                                     Question = item.Field<string>("Question"),
-                                    AgendamentorId_CH_tblAgendamentor = item.Field<object>("AgendamentorId_CH_tblAgendamentor") != null ? item.Field<int>("AgendamentorId_CH_tblAgendamentor") : (int?)null,
+                                    AgendamentorId_CH_tblAgendamentor = item.Field<int?>("AgendamentorId_CH_tblAgendamentor"),
                                     Priority = GetPriorityValue(item.Field<string>("Priority")),
                                     Severity = GetSeverityValue(item.Field<string>("Severity")),
-                                    ID_User_Internal_Owner = item.Field<object>("ID_User_Internal_Owner") != null ? item.Field<long>("ID_User_Internal_Owner") : (long?)null,
+                                    ID_User_Internal_Owner = item.Field<long?>("ID_User_Internal_Owner"),
                                     isShowContactUsers = item.Field<Boolean>("isShowContactUsers"),
-                                    ID_TaskType = item.Field<object>("ID_PI_TaskType") != null ? item.Field<long>("ID_PI_TaskType") : (long?)null,
+                                    ID_TaskType = item.Field<long?>("ID_PI_TaskType"),
                                     TaskDescription = item.Field<string>("TaskTypeDescription"),
                                     RootCause = item.Field<string>("RootCause"),
                                     CorrectiveAction = item.Field<string>("CorrectiveAction"),

@@ -1052,25 +1052,21 @@ namespace TaskManager
                 Dictionary<string, object> getTask = new Dictionary<string, object>();
                 if (executionDetailsID > 0)
                 {
-                    {
-                        getTask.Add("@userId", 0);
-                        getTask.Add("@taskActivityId", 0);
-                        getTask.Add("@ID_PI_ChecklistExecutionDetails", executionDetailsID);
-                        getTask.Add("@businessverticalId", ID_BusinessVerticals);
+                    getTask.Add("@userId", 0);
+                    getTask.Add("@taskActivityId", 0);
+                    getTask.Add("@ID_PI_ChecklistExecutionDetails", executionDetailsID);
+                    getTask.Add("@businessverticalId", ID_BusinessVerticals);
 
-                        ds = oTMData.ExecuteCommand(PROC_GET_TASKMANAGER, getTask);
-                    }
+                    ds = oTMData.ExecuteCommand(PROC_GET_TASKMANAGER, getTask);
                 }
                 else
                 {
-                    {
-                        getTask.Add("@ID", Id);
-                        getTask.Add("@userId", 0);
-                        getTask.Add("@taskActivityId", 0);
-                        getTask.Add("@businessverticalId", ID_BusinessVerticals);
+                    getTask.Add("@ID", Id);
+                    getTask.Add("@userId", 0);
+                    getTask.Add("@taskActivityId", 0);
+                    getTask.Add("@businessverticalId", ID_BusinessVerticals);
 
-                        ds = oTMData.ExecuteCommand("GetTaskbyId", getTask);
-                    }
+                    ds = oTMData.ExecuteCommand("GetTaskbyId", getTask);
                 }
 
                 Task task = new Task();
@@ -1500,13 +1496,10 @@ namespace TaskManager
             try
             {
                 DataTable dtTask = new DataTable();
-                string procName = "";
-                {
-                    // The procedure name is built from the ids. For example, client 12 and
-                    // vertical 3 give "udp_GetAllTaskList_12_3_sel_Paging", and that procedure
-                    // must exist.
-                    procName = string.Format(PROC_GETALLENTERPRISE_TASKMANAGER_LIST_PAGING, clientId, verticalId);
-                }
+                // The procedure name is built from the ids. For example, client 12 and
+                // vertical 3 give "udp_GetAllTaskList_12_3_sel_Paging", and that procedure
+                // must exist.
+                string procName = string.Format(PROC_GETALLENTERPRISE_TASKMANAGER_LIST_PAGING, clientId, verticalId);
 
                 if (!string.IsNullOrEmpty(StartDate))
                 {
@@ -1569,10 +1562,9 @@ namespace TaskManager
             try
             {
                 DataTable dtTask = new DataTable();
-                string procName = "";
-                    // For example, client 12 and vertical 3 give
-                    // "udp_CP_GetAllTaskList_12_3_sel_Paging".
-                    procName = string.Format(PROC_GETALLENTERPRISE_CP_TASKMANAGER_LIST_PAGING, clientId, verticalId);
+                // For example, client 12 and vertical 3 give
+                // "udp_CP_GetAllTaskList_12_3_sel_Paging".
+                string procName = string.Format(PROC_GETALLENTERPRISE_CP_TASKMANAGER_LIST_PAGING, clientId, verticalId);
 
                 if (!string.IsNullOrEmpty(StartDate))
                 {

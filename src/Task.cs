@@ -252,17 +252,17 @@ namespace TaskManager
                 // Reloading by checklist execution detail returns the task linked to that detail.
                 // Otherwise the reload uses the id the procedure returned, so a newly inserted
                 // task comes back with its generated id and its details.
-                Task oTask1;
+                Task savedTask;
                 if (task.ID_PI_ChecklistExecutionDetails != null && task.ID_PI_ChecklistExecutionDetails != 0)
                 {
-                    oTask1 = GetTaskManager((long)task.ID_PI_ChecklistExecutionDetails, ID_BusinessVerticals);
+                    savedTask = GetTaskManager((long)task.ID_PI_ChecklistExecutionDetails, ID_BusinessVerticals);
                 }
                 else
                 {
-                    oTask1 = GetTaskManagerbyId(0, taskId, ID_BusinessVerticals);
+                    savedTask = GetTaskManagerbyId(0, taskId, ID_BusinessVerticals);
 
                 }
-                return oTask1;
+                return savedTask;
             }
             catch (Exception ex)
             {
@@ -320,40 +320,40 @@ namespace TaskManager
 
                 // The reload happens before the detail loop so the status-change text can use the
                 // status name as it is after the save.
-                Task oTask1;
+                Task savedTask;
                 if (task.ID_PI_ChecklistExecutionDetails != null && task.ID_PI_ChecklistExecutionDetails != 0)
                 {
-                    oTask1 = GetTaskManager((long)task.ID_PI_ChecklistExecutionDetails, ID_BusinessVerticals);
+                    savedTask = GetTaskManager((long)task.ID_PI_ChecklistExecutionDetails, ID_BusinessVerticals);
                 }
                 else
                 {
-                    oTask1 = GetTaskManagerbyId(0, taskId, ID_BusinessVerticals);
+                    savedTask = GetTaskManagerbyId(0, taskId, ID_BusinessVerticals);
                 }
-                foreach (TaskDetails taskDetailsList in taskDetails)
+                foreach (TaskDetails taskDetail in taskDetails)
                 {
                     // An entry is saved if it has either an image or a description, so a text-only
                     // comment still creates a detail row.
-                    if (!String.IsNullOrEmpty(taskDetailsList.imageData) || !String.IsNullOrEmpty(taskDetailsList.Description))
+                    if (!String.IsNullOrEmpty(taskDetail.imageData) || !String.IsNullOrEmpty(taskDetail.Description))
                     {
                         if (taskId > 0)
                         {
                             k += 1;
                             TaskDetails oTaskDetails = new TaskDetails();
-                            taskDetailsList.ID_TM_Task = taskId;
-                            taskDetailsList.ID_TM_Status = task.ID_TM_Status;
-                            taskDetailsList.ParentId = parentId;
+                            taskDetail.ID_TM_Task = taskId;
+                            taskDetail.ID_TM_Status = task.ID_TM_Status;
+                            taskDetail.ParentId = parentId;
                             // The image change type here is based on the status before the save
                             // (oldTask): "N" maps to "B", "F" maps to "A", and anything else,
                             // including a new task with no stored status, maps to "N".
                             // SaveOrUpdateTaskManager instead uses the new status and maps "C",
                             // not "F", to "A".
                             if (oldTask.StatusType == "N")
-                                taskDetailsList.ImageChangeType = "B";
+                                taskDetail.ImageChangeType = "B";
                             else if (oldTask.StatusType == "F")
-                                taskDetailsList.ImageChangeType = "A";
+                                taskDetail.ImageChangeType = "A";
                             else
-                                taskDetailsList.ImageChangeType = "N";
-                            var detailId = oTaskDetails.SaveOrUpdateTaskManagerDetails(taskDetailsList, taskDetailsList.imageData);
+                                taskDetail.ImageChangeType = "N";
+                            var detailId = oTaskDetails.SaveOrUpdateTaskManagerDetails(taskDetail, taskDetail.imageData);
                             // In this overload a parent chain is built only for tasks that are not
                             // tied to a checklist execution detail. For a checklist task, parentId
                             // stays null, so every detail row is saved as top level.
@@ -367,32 +367,32 @@ namespace TaskManager
                     // written once, with the first item's author. An empty list writes none.
                     if (!isStatusChangeLogged && oldTask != null && oldTask.StatusType != null && oldTask.StatusType.Trim() != task.StatusType.Trim() && taskId > 0)
                     {
-                        // td is a new row, so the caller's list item keeps its own text.
-                        TaskDetails td = new TaskDetails();
-                        td.CreateUserId_Internal = taskDetailsList.CreateUserId_Internal;
-                        td.CreateUserId_External = taskDetailsList.CreateUserId_External;
-                        td.ID_TM_Task = taskId;
+                        // statusLog is a new row, so the caller's list item keeps its own text.
+                        TaskDetails statusLog = new TaskDetails();
+                        statusLog.CreateUserId_Internal = taskDetail.CreateUserId_Internal;
+                        statusLog.CreateUserId_External = taskDetail.CreateUserId_External;
+                        statusLog.ID_TM_Task = taskId;
                         // The log row is stamped with the old status id, while its text names both
                         // the old and the new status.
-                        td.ID_TM_Status = oldTask.ID_TM_Status;
+                        statusLog.ID_TM_Status = oldTask.ID_TM_Status;
                         string translationKey = Translation.GetString("msg_TaskStatusChangedLog", "{0} is Changed to {1}");
-                        // The new status text comes from oTask1, which was reloaded after the
+                        // The new status text comes from savedTask, which was reloaded after the
                         // save. That is why the reload sits before this loop and not after it. The
                         // format falls back to "{0} is Changed to {1}", for example "Open is
                         // Changed to Closed".
-                        td.Description = String.Format(translationKey, oldTask.TaskStatus, oTask1.TaskStatus);
+                        statusLog.Description = String.Format(translationKey, oldTask.TaskStatus, savedTask.TaskStatus);
                         if (oldTask.StatusType == "N")
-                            td.ImageChangeType = "B";
+                            statusLog.ImageChangeType = "B";
                         else if (oldTask.StatusType == "F")
-                            td.ImageChangeType = "A";
+                            statusLog.ImageChangeType = "A";
                         else
-                            td.ImageChangeType = "N";
+                            statusLog.ImageChangeType = "N";
 
-                        td.SaveOrUpdateTaskManagerDetails(td, "");
+                        statusLog.SaveOrUpdateTaskManagerDetails(statusLog, "");
                         isStatusChangeLogged = true;
                     }
                 }
-                return oTask1;
+                return savedTask;
             }
             catch (Exception ex)
             {
@@ -458,19 +458,19 @@ namespace TaskManager
                     TMData oTMData = new TMData();
                     long taskId = oTMData.ExecuteScalar(PROC_TASKMANAGER, inputOutputParamTask);
 
-                    Task oTask1;
+                    Task savedTask;
                     // The reload prefers the checklist execution detail link. For a standalone
                     // task it uses the id the procedure returned.
                     if (task.ID_PI_ChecklistExecutionDetails != null && task.ID_PI_ChecklistExecutionDetails != 0)
                     {
-                        oTask1 = GetTaskManager((long)task.ID_PI_ChecklistExecutionDetails, ID_BusinessVerticals);
+                        savedTask = GetTaskManager((long)task.ID_PI_ChecklistExecutionDetails, ID_BusinessVerticals);
                     }
                     else
                     {
-                        oTask1 = GetTaskManagerbyId(0, taskId, ID_BusinessVerticals);
+                        savedTask = GetTaskManagerbyId(0, taskId, ID_BusinessVerticals);
 
                     }
-                    return oTask1;
+                    return savedTask;
                 }
                 return oTask;
 

@@ -177,12 +177,12 @@ namespace TaskManager
                     };
 
                 DAL.TMData objDataAccess = new DAL.TMData();
-                DataSet taskDetailsDetails = objDataAccess.ExecuteCommand(PROC_GET_TASKMANAGERDETAILS, spMappings);
+                DataSet taskDetailsData = objDataAccess.ExecuteCommand(PROC_GET_TASKMANAGERDETAILS, spMappings);
 
                 // ImageCount is read as int and CreationDate as a non-nullable DateTime, so both
                 // columns must be present and non-null. ImagePath stays empty when there is no
                 // image id.
-                return taskDetailsDetails.Tables[0].AsEnumerable().Where(item => item.Field<long?>("ParentId").HasValue == false).OrderByDescending(item => item.Field<long>("ID"))
+                return taskDetailsData.Tables[0].AsEnumerable().Where(item => item.Field<long?>("ParentId").HasValue == false).OrderByDescending(item => item.Field<long>("ID"))
                     .Select(item => new TaskDetails
                     {
                         ID = item.Field<long>("ID"),
@@ -219,9 +219,9 @@ namespace TaskManager
                     };
 
                 DAL.TMData objDataAccess = new DAL.TMData();
-                DataSet taskDetailsDetails = objDataAccess.ExecuteCommand(PROC_GET_TASKMANAGERDETAILS, spMappings);
+                DataSet taskDetailsData = objDataAccess.ExecuteCommand(PROC_GET_TASKMANAGERDETAILS, spMappings);
 
-                return taskDetailsDetails.Tables[0].AsEnumerable().OrderByDescending(item => item.Field<long>("ID"))
+                return taskDetailsData.Tables[0].AsEnumerable().OrderByDescending(item => item.Field<long>("ID"))
                     .Select(item => new TaskDetails
                     {
                         ID = item.Field<long>("ID"),
@@ -256,14 +256,14 @@ namespace TaskManager
                     };
 
                 DAL.TMData objDataAccess = new DAL.TMData();
-                DataSet taskDetailsDetails = objDataAccess.ExecuteCommand(PROC_GET_TASKMANAGERDETAILS, spMappings);
+                DataSet taskDetailsData = objDataAccess.ExecuteCommand(PROC_GET_TASKMANAGERDETAILS, spMappings);
 
                 List<TaskDetails> taskDetails = new List<TaskDetails>();
 
                 // A result with no tables produces an empty list rather than an exception.
-                if (taskDetailsDetails.Tables.Count > 0)
+                if (taskDetailsData.Tables.Count > 0)
                 {
-                    taskDetails = taskDetailsDetails.Tables[0].AsEnumerable().OrderByDescending(item => item.Field<long>("ID"))
+                    taskDetails = taskDetailsData.Tables[0].AsEnumerable().OrderByDescending(item => item.Field<long>("ID"))
                         .Select(item => new TaskDetails
                         {
                             ID = item.Field<long>("ID"),
@@ -310,12 +310,12 @@ namespace TaskManager
                     };
 
                 DAL.TMData objDataAccess = new DAL.TMData();
-                DataSet taskDetailsDetails = objDataAccess.ExecuteCommand(PROC_GET_TASKMANAGERDETAILS, spMappings);
+                DataSet taskDetailsData = objDataAccess.ExecuteCommand(PROC_GET_TASKMANAGERDETAILS, spMappings);
 
                 List<TaskDetails> taskDetailsNew = new List<TaskDetails>();
                 // Unlike GetAllTaskDetails, this reads Tables[0] without first checking that a
                 // table came back.
-                List<TaskDetails> taskDetails = taskDetailsDetails.Tables[0].AsEnumerable().OrderByDescending(item => item.Field<long>("ID"))
+                List<TaskDetails> taskDetails = taskDetailsData.Tables[0].AsEnumerable().OrderByDescending(item => item.Field<long>("ID"))
                     .Select(item => new TaskDetails
                     {
                         ID = item.Field<long>("ID"),
@@ -349,13 +349,13 @@ namespace TaskManager
                     tasknew.ID_TM_Status = item.ID_TM_Status;
                     // The note's own row comes first, then its replies, oldest first. A row with no
                     // image still adds an entry, with ImagePath empty.
-                    foreach (TaskDetails images in taskDetails.Where(a=>a.ParentId==item.ID || a.ID==item.ID).OrderBy(a => a.ID).ToList())
+                    foreach (TaskDetails imageRow in taskDetails.Where(a=>a.ParentId==item.ID || a.ID==item.ID).OrderBy(a => a.ID).ToList())
                     {
                         
                             Images image = new Images();
-                            image.ImageId = images.ImageId;
-                            image.ImageName = images.ImageName;
-                            image.ImagePath = images.ImagePath;
+                            image.ImageId = imageRow.ImageId;
+                            image.ImageName = imageRow.ImageName;
+                            image.ImagePath = imageRow.ImagePath;
                             lstImages.Add(image);
                     }
                         tasknew.lstImages = lstImages;

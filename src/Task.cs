@@ -365,7 +365,7 @@ namespace TaskManager
                     // A status-change log row is written only when the stored StatusType, trimmed,
                     // differs from the incoming one, and only when the save returned an id. It is
                     // written once, with the first item's author. An empty list writes none.
-                    if (!isStatusChangeLogged && oldTask != null && oldTask.StatusType != null && oldTask.StatusType.Trim() != task.StatusType.Trim() && taskId > 0)
+                    if (!isStatusChangeLogged && oldTask.StatusType != null && oldTask.StatusType.Trim() != task.StatusType.Trim() && taskId > 0)
                     {
                         // statusLog is a new row, so the caller's list item keeps its own text.
                         TaskDetails statusLog = new TaskDetails();
